@@ -1,0 +1,15 @@
+using System.Security.Cryptography;
+
+namespace Qwirkle
+{
+    /// <summary>
+    /// Stavy hry
+    /// </summary>
+    public enum StavHry
+    {
+        Nezahajena = 0,
+        Soutezeni,
+        Bezi,
+        Ukoncena
+    }
+}
