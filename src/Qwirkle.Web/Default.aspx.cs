@@ -77,7 +77,7 @@ namespace Qwirkle.Web
 
         private void alert(string text)
         {
-            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", @"alert('" + HttpUtility.JavaScriptStringEncode(text) + "')", true);
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", @"alert('" + HttpUtility.JavaScriptStringEncode(text) + "');", true);
         }
     }
 }

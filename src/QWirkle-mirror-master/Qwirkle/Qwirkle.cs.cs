@@ -293,6 +293,7 @@ namespace Qwirkle
                 try
                 {
                     AktCislo++;
+                    PosledniAktualizace = DateTime.Now;
 
                     if ( Stav == StavHry.Nezahajena )
                     {
