@@ -52,10 +52,10 @@ function polozeny(c) { return polozene.some(function (p) { return p.Cislo == c; 
 function kamen(c) { return '<span style="color:' + BARVY[Pravidla.barva(c)] + '">' + TVARY[Pravidla.tvar(c)] + "</span>"; }
 
 function kresli() {
-    var pole = stul(), xs = [ZACATEK], ys = [ZACATEK], m, x, y, html = "";
+    var pole = stul(), xs = [], ys = [], m, x, y, html = "";
     polozene.forEach(function (p) { pole[p.X + "," + p.Y] = p.Cislo; });
-    if (Object.keys(pole).length) xs = [], ys = [];
     for (m in pole) { xs.push(+m.split(",")[0]); ys.push(+m.split(",")[1]); }
+    if (!xs.length) { xs = [ZACATEK]; ys = [ZACATEK]; }
     for (y = Math.min.apply(null, ys) - 1; y <= Math.max.apply(null, ys) + 1; y++) {
         html += "<tr>";
         for (x = Math.min.apply(null, xs) - 1; x <= Math.max.apply(null, xs) + 1; x++)

@@ -25,8 +25,10 @@ namespace Qwirkle.Web.Tests
         public void PriShodeLosuZacinaDrivejsiHrac()
         {
             QHrac a = hra.VytvoritHrace("A"), b = hra.VytvoritHrace("B");
+            hra.PosledniAktualizace = DateTime.MinValue;
             losovat(a, 3);
             losovat(b, 3);
+            Assert.True(hra.PosledniAktualizace >= hra.Zalozena); // tah odkládá úklid hry
             Assert.Equal(StavHry.Bezi, hra.Stav);
             Assert.Same(a, hra.Hraci[0]);
             Assert.True(a.Aktivita);
