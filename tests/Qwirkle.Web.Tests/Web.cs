@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 using System.Web.Script.Serialization;
-using Qwirkle;
 
 namespace Qwirkle.Web.Tests
 {
