@@ -133,7 +133,8 @@ namespace Qwirkle.Web.Tests
         public int AktCislo;
         public readonly Dictionary<int, QKamen> Kameny = new Dictionary<int, QKamen>();
 
-        public Klient(Web web, string pid) { this.web = web; Pid = pid; }
+        // adresa: kam lobby přesměrovala hráče, Desk.aspx?pid=…
+        public Klient(Web web, string adresa) { this.web = web; Pid = adresa.Substring(adresa.IndexOf("pid=") + 4); }
 
         public DataProHrace Dotaz(DataOdHrace odHrace = null)
         {

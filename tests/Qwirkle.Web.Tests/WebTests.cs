@@ -19,7 +19,7 @@ namespace Qwirkle.Web.Tests
             return new[] { "A", "B" }.Select(h =>
             {
                 web.Vstup(jmeno, h, out string adresa);
-                var k = new Klient(web, adresa.Substring(adresa.IndexOf("pid=") + 4));
+                var k = new Klient(web, adresa);
                 k.Dotaz();
                 return k;
             }).ToArray();
@@ -63,7 +63,7 @@ namespace Qwirkle.Web.Tests
             web.Lobby("btnNovaHra", "tbJmenoHry", "Vstup", out _);
             web.Vstup("Vstup", "Petr", out string adresa);
             Assert.Contains("Desk.aspx?pid=", adresa);
-            var petr = new Klient(web, adresa.Substring(adresa.IndexOf("pid=") + 4));
+            var petr = new Klient(web, adresa);
             Assert.Equal("Petr", petr.Dotaz().HraciInfo.Single().Jmeno);
             string html = web.Vstup("Vstup", "Petr", out adresa);
             Assert.Null(adresa);
@@ -88,7 +88,7 @@ namespace Qwirkle.Web.Tests
             web.Lobby("btnNovaHra", "tbJmenoHry", "Stul", out _);
             web.Vstup("Stul", "A", out adresa);
             Assert.Contains("var tAktualizace = 1;", web.Get(adresa.TrimStart('/'), out _));
-            var a = new Klient(web, adresa.Substring(adresa.IndexOf("pid=") + 4));
+            var a = new Klient(web, adresa);
             DataProHrace d = a.Dotaz();
             Assert.NotEqual("", a.Sid);
             Assert.Equal(108, d.Kameny.Count(k => k.Y == -1));
