@@ -13,7 +13,7 @@
        Soubor vytvořen: <asp:Label ID="lblSoubor" runat="server" /></p>
     <table>
         <tr><th>Hra</th><th>Stav</th><th></th></tr>
-        <asp:Repeater ID="qgr" runat="server" EnableViewState="false" OnItemCommand="qgr_ItemCommand">
+        <asp:Repeater ID="qgr" runat="server" OnItemCommand="qgr_ItemCommand">
             <ItemTemplate>
                 <tr>
                     <td><%# Eval("Jmeno") %></td>

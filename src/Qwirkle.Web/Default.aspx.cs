@@ -18,7 +18,8 @@ namespace Qwirkle.Web
             lblSoubor.Text = qserver.Vytvoren.ToString();
 
             qgr.DataSource = qserver.Hry;
-            qgr.DataBind();
+            if (!IsPostBack)
+                qgr.DataBind();
         }
 
         protected string popisStavu(object stav)
@@ -71,7 +72,7 @@ namespace Qwirkle.Web
 
         private void Page_Error(object sender, EventArgs e)
         {
-            Response.Write(Server.GetLastError().GetBaseException().Message);
+            Response.Write(HttpUtility.HtmlEncode(Server.GetLastError().GetBaseException().Message));
             Server.ClearError();
         }
 

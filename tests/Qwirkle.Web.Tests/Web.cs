@@ -94,20 +94,30 @@ namespace Qwirkle.Web.Tests
         }
 
         // Odeslání formuláře lobby jako z prohlížeče: skrytá pole stránky, událost a jedno textové pole.
-        public string Lobby(string udalost, string pole, string hodnota, out string presmerovani)
+        public string Lobby(string udalost, string pole, string hodnota, out string presmerovani, string stranka = null)
         {
-            var data = Regex.Matches(Get("Default.aspx", out _), "<input type=\"hidden\" name=\"(\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"")
+            var data = Regex.Matches(stranka ?? Get("Default.aspx", out _), "<input type=\"hidden\" name=\"(\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"")
                 .Cast<Match>().Where(m => m.Groups[1].Value != "__EVENTTARGET")
                 .Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(m.Groups[2].Value))
                 .Concat(new[] { "__EVENTTARGET=" + HttpUtility.UrlEncode(udalost), HttpUtility.UrlEncode(pole) + "=" + HttpUtility.UrlEncode(hodnota) });
             return cist(pozadavek("Default.aspx", "application/x-www-form-urlencoded", string.Join("&", data)).GetResponse(), out presmerovani);
         }
 
-        // Vstup hráče do hry daného jména řádkem lobby; vrací stránku a adresu přesměrování.
-        public string Vstup(string hra, string jmeno, out string presmerovani)
+        // Vstup hráče do hry daného jména řádkem lobby (dříve načtené stránky); vrací stránku a adresu přesměrování.
+        public string Vstup(string hra, string jmeno, out string presmerovani, string stranka = null)
         {
-            Match m = Regex.Match(Get("Default.aspx", out _), "<td>" + hra + "</td>.*?name=\"([^\"]+)\".*?__doPostBack\\(&#39;([^&]+)&#39;", RegexOptions.Singleline);
-            return Lobby(m.Groups[2].Value, m.Groups[1].Value, jmeno, out presmerovani);
+            stranka = stranka ?? Get("Default.aspx", out _);
+            Match m = Regex.Match(stranka, "<td>" + hra + "</td>.*?name=\"([^\"]+)\".*?__doPostBack\\(&#39;([^&]+)&#39;", RegexOptions.Singleline);
+            return Lobby(m.Groups[2].Value, m.Groups[1].Value, jmeno, out presmerovani, stranka);
+        }
+
+        // Hra daného jména naposledy aktualizovaná v roce 2000, takže ji příští založení hry uklidí.
+        public void Zestarnout(string hra)
+        {
+            Zastavit();
+            string xml = Path.Combine(slozka, "App_Data/qserver.xml");
+            File.WriteAllText(xml, Regex.Replace(File.ReadAllText(xml), "(Jmeno=\"" + hra + "\"[^>]*PosledniAktualizace=\")[^\"]*", "${1}2000-01-01T00:00:00"));
+            Spustit();
         }
 
         // Aktualizační dotaz jako PageMethods klienta; chyba serveru se vyhodí se svou zprávou.

@@ -55,12 +55,15 @@ namespace Qwirkle.Web.Tests
             Assert.Matches("id=\"lblSoubor\">\\d+\\.\\d+\\.\\d{4}", html);
             html = web.Lobby("btnNovaHra", "tbJmenoHry", "Lobby", out _);
             Assert.Contains("alert('Požadované jméno hry je již použito.');", html);
+            Assert.Contains("(tbJmenoHry=&quot;Hra &lt;Petr&gt;&quot;)", web.Lobby("btnNovaHra", "tbJmenoHry", "Hra <Petr>", out _));
         }
 
         [Fact]
         public void HracVstoupiKeStoluSeSvymJmenem()
         {
+            web.Lobby("btnNovaHra", "tbJmenoHry", "Predchozi", out _);
             web.Lobby("btnNovaHra", "tbJmenoHry", "Vstup", out _);
+            string lobby = web.Get("Default.aspx", out _);
             web.Vstup("Vstup", "Petr", out string adresa);
             Assert.Contains("Desk.aspx?pid=", adresa);
             var petr = new Klient(web, adresa);
@@ -68,6 +71,12 @@ namespace Qwirkle.Web.Tests
             string html = web.Vstup("Vstup", "Petr", out adresa);
             Assert.Null(adresa);
             Assert.Contains("alert('Požadované jméno hráče je již v této hře použito.');", html);
+
+            // řádek hry ve starší stránce lobby, i když se mezitím předchozí hra uklidila
+            web.Zestarnout("Predchozi");
+            web.Lobby("btnNovaHra", "tbJmenoHry", "Dalsi", out _);
+            web.Vstup("Vstup", "Eva", out adresa, lobby);
+            Assert.Equal(new[] { "Petr", "Eva" }, new Klient(web, adresa).Dotaz().HraciInfo.Select(i => i.Jmeno));
         }
 
         [Fact]
