@@ -51,12 +51,12 @@ namespace Qwirkle
 
         // QServer.Vytvoren
         // Datum a cas vytvoreni serveru. V aplikaci se vytvarí jen jeden server.
-        private DateTime d;
+        private DateTime vytvoren;
         [XmlAttribute]
         public DateTime Vytvoren
         {
-            get { return d; }
-            set { d = value; }
+            get { return vytvoren; }
+            set { vytvoren = value; }
         }
 
         // QServer.SpusteniAplikace
@@ -68,12 +68,12 @@ namespace Qwirkle
 
         // QServer.Hry
         // Seznam běžících her
-        private List<QHra> f;
+        private List<QHra> hry;
         [XmlElement("g")]
         public List<QHra> Hry
         {
-            get { return f; }
-            set { f = value; }
+            get { return hry; }
+            set { hry = value; }
         }
 
         // QServer.QServer

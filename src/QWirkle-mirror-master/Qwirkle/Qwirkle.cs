@@ -108,11 +108,11 @@ namespace Qwirkle
         // Maximální počet hráčů ve hře.
         public const int MAX_HRACU = 4;
 
-        // ZASOBA
+        // QHra.Y_ZASOBA
         // Kameny v zasobe hry.
         private const int Y_ZASOBA = -1;
 
-        // HRAC
+        // QHra.Y_HRAC
         // Kameny v ruce u hráče
         private const int Y_HRAC = -2;
 
@@ -371,9 +371,9 @@ namespace Qwirkle
                             hrac.Aktivita = false;
                             testKonceHry = true;
                             Hraci.Sort( ( h1, h2 ) => h2.BodyCelkem.CompareTo( h1.BodyCelkem ) );
-                            int h = 0;
+                            int index = 0;
                             foreach ( QHrac hrc in Hraci )
-                            { hrc.AktCislo = AktCislo; hrc.Index = h; h++; }
+                            { hrc.AktCislo = AktCislo; hrc.Index = index; index++; }
                         }
                     }
                     else if ( Stav == StavHry.Soutezeni )
@@ -384,9 +384,9 @@ namespace Qwirkle
                             for ( int poz = 0 ; poz < Hraci.Count ; poz++ )
                                 Hraci[poz].BodyPosledni = 10 * Hraci[poz].HodnotaKamenu - poz; // Při shodě má přednost dřívější hráč
                             Hraci.Sort( ( h1, h2 ) => h2.BodyPosledni.CompareTo( h1.BodyPosledni ) );
-                            int h = 0;
+                            int index = 0;
                             foreach ( QHrac hrc in Hraci )
-                            { hrc.BodyPosledni = 0; hrc.AktCislo = AktCislo; hrc.Index = h; h++; }
+                            { hrc.BodyPosledni = 0; hrc.AktCislo = AktCislo; hrc.Index = index; index++; }
                             Stav = StavHry.Bezi;
                             hrac.Aktivita = false;
                             Hraci[0].Aktivita = true;
@@ -427,13 +427,13 @@ namespace Qwirkle
             try
             {
                 int i;
-                bool t;
+                bool offline;
                 for ( i = 0 ; i < Hraci.Count ; i++ )
                 {
-                    t = DateTime.Now > Hraci[i].PosledniAkt.AddSeconds( QServer.TOffline );
-                    if ( t != Hraci[i].Offline )
+                    offline = DateTime.Now > Hraci[i].PosledniAkt.AddSeconds( QServer.TOffline );
+                    if ( offline != Hraci[i].Offline )
                     {
-                        Hraci[i].Offline = t;
+                        Hraci[i].Offline = offline;
                         Hraci[i].AktCislo++;
                     }
                     if ( Hraci[i].AktCislo > akt )
@@ -442,19 +442,16 @@ namespace Qwirkle
                     }
                 }
 
-                QKamen kamenLok;
                 foreach ( QKamen k in this.Kameny )
                 {
-                    kamenLok = k;
-                    if ( kamenLok.AktCislo > akt )
-                        dZmeny.Kameny.Add( kamenLok );
+                    if ( k.AktCislo > akt )
+                        dZmeny.Kameny.Add( k );
                 }
-                foreach ( QHrac hraci in Hraci )
-                    foreach ( QKamen k in hraci.Kameny )
+                foreach ( QHrac h in Hraci )
+                    foreach ( QKamen k in h.Kameny )
                     {
-                        kamenLok = k;
-                        if ( kamenLok.AktCislo > akt )
-                            dZmeny.Kameny.Add( kamenLok.KamenHrace( hraci == hrac ) );
+                        if ( k.AktCislo > akt )
+                            dZmeny.Kameny.Add( k.KamenHrace( h == hrac ) );
                     }
 
                 dZmeny.Aktivita = hrac.Aktivita;
