@@ -55,11 +55,10 @@ namespace Qwirkle.Web
             {
                 if (e.CommandName == "VstupHrace")
                 {
-                    string jmenoHry = e.CommandArgument.ToString();
-                    QHra hra = qserver.PripojitHru(jmenoHry);
+                    string gid = e.CommandArgument.ToString();
 
                     string jmenoHrace = ((TextBox)e.Item.FindControl("tbJmeno")).Text;
-                    string pid = qserver.VytvorHrace(jmenoHry, jmenoHrace);
+                    string pid = qserver.VytvorHrace(gid, jmenoHrace);
 
                     Response.Redirect(@"~/Desk.aspx?pid=" + pid, true);
                 }
@@ -78,7 +77,7 @@ namespace Qwirkle.Web
 
         private void alert(string text)
         {
-            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "", @"alert('" + HttpUtility.JavaScriptStringEncode(text) + "');", true);
+            ClientScript.RegisterStartupScript(GetType(), "", @"alert('" + HttpUtility.JavaScriptStringEncode(text) + "');", true);
         }
     }
 }
